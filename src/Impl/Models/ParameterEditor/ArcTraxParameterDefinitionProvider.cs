@@ -1,0 +1,17 @@
+using ArcTraxEditor.Taltavio;
+using ArcTraxEditor.Impl.Models.ArpeggiatorDef;
+
+namespace ArcTraxEditor.Impl.Models.ParameterEditor
+{
+	internal class ArcTraxParameterDefinitionProvider
+	{
+		public AxmParameterInfo[] ParameterInfos { get; private set; }
+
+		public void Initialize(AxmParameterInfo[] parameterInfos)
+		{
+			ParameterInfos = parameterInfos;
+		}
+
+		public static ArcTraxParameterDefinitionProvider Instance { get; } = new ArcTraxParameterDefinitionProvider();
+	}
+}

@@ -1,0 +1,8 @@
+namespace ArcTraxEditor.Impl.Models.ProgramBank
+{
+    internal class BankDefs
+    {
+        public static int PageProgramNum = 24;
+    }
+
+}

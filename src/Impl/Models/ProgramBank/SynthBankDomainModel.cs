@@ -1,0 +1,38 @@
+using ArcTraxEditor.Impl.Models;
+using ArcTraxEditor.Impl.Models.ParameterEditor;
+using ArcTraxEditor.Impl.Models.UserMessage;
+
+namespace ArcTraxEditor.Impl.Models.ProgramBank
+{
+    internal class SynthBankDomainModel
+    {
+        public SynthProgramBankManager BankManager { get; private set; }
+
+        public SynthBankDomainModel(ParameterEditorModel parameterHost)
+        {
+            BankManager = new SynthProgramBankManager(parameterHost);
+
+            BankManager.LoadInitialBankAndProgram();
+        }
+
+        public void Connect()
+        {
+            BankManager.Connect();
+        }
+
+        public void Disconnect()
+        {
+            BankManager.Disconnect();
+        }
+
+        public byte[] GetStateData()
+        {
+            return BankManager.GetStateData();
+        }
+
+        public bool SetStateData(byte[] bytes)
+        {
+            return BankManager.SetStateData(bytes);
+        }
+    }
+}
