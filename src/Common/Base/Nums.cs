@@ -12,7 +12,7 @@ namespace ArcTraxEditor.Common.Base
         /// <summary>
         /// Bounds are sorted first, so Clamp(12, 10, 0) finds min 0 and max 10 and returns 10.
         /// </summary>
-        public static T Clamp<T>(T val, T d0, T d1) where T : IComparable
+        public static T Clamp<T>(this T val, T d0, T d1) where T : IComparable
         {
             T min = d0.CompareTo(d1) < 0 ? d0 : d1;
             T max = d0.CompareTo(d1) < 0 ? d1 : d0;

@@ -57,7 +57,7 @@ namespace ArcTraxEditor.Common.GuiBase
 	/// </summary>
 	internal static class UiHelper
 	{
-		public static T GetDataContextAs<T>(Object o) where T : class
+		public static T GetDataContextAs<T>(this Object o) where T : class
 		{
 			var fe = o as FrameworkElement;
 			if (fe == null) return null;

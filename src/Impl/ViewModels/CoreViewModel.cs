@@ -261,7 +261,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 		/// 表示中のエフェクト ページを変更するコマンド
 		/// </summary>
 		public ICommand SetCurrentEffectPageCommand =>
-			this.GetCommand<object>( this.SetCurrentEffectPage, nameof( this.SetCurrentEffectPageCommand ) );
+			this.GetCommand( this.SetCurrentEffectPage, nameof( this.SetCurrentEffectPageCommand ) );
 
 		// 「表示中のエフェクト ページを変更するコマンド」の実装
 		private void SetCurrentEffectPage( object intPageIndex )

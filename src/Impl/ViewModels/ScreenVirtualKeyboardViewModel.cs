@@ -56,7 +56,7 @@ namespace ArcTraxEditor.Impl.ViewModels
             if (key.VoicingNoteNumber == -1 & state)
             {
                 int noteNumber = BaseNotePitch + keyIndex + keyboardModel.OctaveShift * 12;
-                keyboardModel.SendNote(noteNumber, state: true, relativePressPostion: -1);
+                keyboardModel.SendNote(noteNumber, state: true, velocity: -1);
                 key.VoicingNoteNumber = noteNumber;
             }
 
@@ -64,7 +64,7 @@ namespace ArcTraxEditor.Impl.ViewModels
             if (key.VoicingNoteNumber != -1 && !state)
             {
                 int noteNumber = key.VoicingNoteNumber;
-                keyboardModel.SendNote(noteNumber, state: false, relativePressPostion: -1);
+                keyboardModel.SendNote(noteNumber, state: false, velocity: -1);
                 key.VoicingNoteNumber = -1;
             }
         }

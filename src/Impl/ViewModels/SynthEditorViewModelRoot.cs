@@ -2,7 +2,6 @@ using System;
 using ArcTraxEditor.Impl.Models;
 using ArcTraxEditor.Common.ModelBase;
 using ArcTraxEditor.Common.Base;
-using ArcTraxEditor.Common.GUI;
 using System.Windows.Media;
 using Path = System.IO.Path;
 using ArcTraxEditor.Impl.Models.ParameterEditor;

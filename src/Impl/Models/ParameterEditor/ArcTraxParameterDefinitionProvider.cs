@@ -1,5 +1,4 @@
 using ArcTraxEditor.Taltavio;
-using ArcTraxEditor.Impl.Models.ArpeggiatorDef;
 
 namespace ArcTraxEditor.Impl.Models.ParameterEditor
 {

@@ -202,6 +202,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
         Flanger,
         Reverb,
         TempoDelay,
+        RingMod = 16,
         Stereo = 17,
         DeepFlanger,
     }

@@ -2,7 +2,6 @@ using ArcTraxEditor.Taltavio;
 using ArcTraxEditor.Common.Base;
 using System.Collections.Generic;
 using System.Windows;
-using static ArcTraxEditor.Common.Base.Helpers;
 
 namespace ArcTraxEditor.Impl.Models.ParameterEditor
 {

@@ -140,7 +140,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
 
         void UpdateEffectParamA0StepCount()
         {
-            var sc = prmEffectTypeA.SelectionEnumValueCode == (int)PkFxType.RingMod
+            var sc = prmEffectTypeA.SelectionEnumValueCode == (int)PkEffectType.RingMod
                    ? mkEffectParam0.PlainLevel.ParamInfo.AltStepCount : 0;
             mkEffectParam0.UpdateLevelStepCount(sc);
         }
@@ -196,7 +196,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
             uint revision;
             IEnumerable<uint> codedDataArray;
             var magic = codedDataArrayAll.Take(4).ToArray();
-            if (magic[0] == 0xA7C00020)
+            if (magic[0] == DefaultParameterDataProvider.ProgramHeaderMagicNumber)
             {
                 revision = magic[2];
                 codedDataArray = codedDataArrayAll.Skip(4);
@@ -298,12 +298,12 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
         {
             var hostTime = Win32Interop.timeGetTime();
 
-            hostHandler.GetArrayDataValues((int)AxmArrayDataId.SynthesizerCommonStates, bufferSynthesizerCommonStates, 0);
+            hostHandler.GetArrayDataValues((int)DataArrayId.SynthesizerCommonStates, bufferSynthesizerCommonStates, 0);
             bool busy = bufferSynthesizerCommonStates[0] > 0.5;
             float level = bufferSynthesizerCommonStates[1];
             OutputGaugeLevel.Value = level;
 
-            hostHandler.GetArrayDataValues((int)AxmArrayDataId.VoiceNote, bufferVoiceAssignedNotes, 0);
+            hostHandler.GetArrayDataValues((int)DataArrayId.VoiceAssingedNoteNumbers, bufferVoiceAssignedNotes, 0);
             for (int v = 0; v < MaxVoiceNum; ++v)
             {
                 VoiceAssignStates[v].Value = bufferVoiceAssignedNotes[v] >= 0;
@@ -311,7 +311,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
 
             IsAnimating.Value = busy;
 
-            hostHandler.GetArrayDataValues((int)AxmArrayDataId.Motion0DisplayLevel, bufferMotionKnobDisplayLevels, hostTime);
+            hostHandler.GetArrayDataValues((int)DataArrayId.MotionKnobDisplayLevels, bufferMotionKnobDisplayLevels, hostTime);
             for (int pmIdx = 0; pmIdx < MotionParamNum; ++pmIdx)
             {
                 //each entry is a pair of prid and display level
@@ -321,7 +321,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
             }
 
             bufferMotionWaveShapePoints[0] = (int)CurrentKnobPrid;
-            hostHandler.GetArrayDataValues((int)AxmArrayDataId.MotionWaveShapePoints, bufferMotionWaveShapePoints, 0);
+            hostHandler.GetArrayDataValues((int)DataArrayId.MotionWaveshapePoints, bufferMotionWaveShapePoints, 0);
             MotionWaveformShapeChanged?.Invoke();
         }
 

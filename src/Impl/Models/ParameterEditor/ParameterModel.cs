@@ -141,7 +141,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
 
         public ICommand ShiftIndexStopCommand
         {
-            get { return GetCommand<object>(ShiftIndexStop); }
+            get { return GetCommand(ShiftIndexStop); }
         }
 
         //responds to cursor key touch

@@ -17,7 +17,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public static string GetFilePathForBank(string bankPath)
         {
-            return Path.Combine(BanksRootDirectoryPath, bankPath.Replace(".", "\\") + ".xml");
+            return Path.Combine(BanksRootDirectoryPath, bankPath.Replace('.', Path.DirectorySeparatorChar) + ".xml");
         }
 
         public static string GetFolderPathForBankBox(string boxName)

@@ -306,7 +306,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void OpenBanksDirectory()
         {
-            Process.Start(BankFileHelper.BanksRootDirectoryPath);
+            Process.Start(new ProcessStartInfo(BankFileHelper.BanksRootDirectoryPath) { UseShellExecute = true });
         }
 
         public void ChangeBankBoxOrder(int boxIndex, int boxNewIndex)

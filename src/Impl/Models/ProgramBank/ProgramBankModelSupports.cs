@@ -1,5 +1,4 @@
 using ArcTraxEditor.Impl.AppGlobal;
-using ArcTraxEditor.Impl.Models.UserMessage;
 
 namespace ArcTraxEditor.Impl.Models.ProgramBank
 {

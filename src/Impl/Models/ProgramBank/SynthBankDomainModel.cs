@@ -1,6 +1,5 @@
 using ArcTraxEditor.Impl.Models;
 using ArcTraxEditor.Impl.Models.ParameterEditor;
-using ArcTraxEditor.Impl.Models.UserMessage;
 
 namespace ArcTraxEditor.Impl.Models.ProgramBank
 {

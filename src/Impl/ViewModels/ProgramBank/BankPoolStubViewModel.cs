@@ -4,7 +4,6 @@ using ArcTraxEditor.Impl.Models;
 using ArcTraxEditor.Impl.Models.ParameterEditor;
 using System.Windows;
 using ArcTraxEditor.Common.ModelBase;
-using ArcTraxEditor.Common.GUI;
 using ArcTraxEditor.Impl.Models.ProgramBank;
 using ArcTraxEditor.Common.Base;
 
