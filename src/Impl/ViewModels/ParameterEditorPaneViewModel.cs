@@ -51,6 +51,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 
         private void ShowConfigPane()
         {
+            PaneManager.ShowConfigPane();
         }
 
         public PInteger EditorPanelWidth => CommonConfigModel.Instance.EditorPanelWidth;

@@ -1,4 +1,5 @@
 using System;
+using ArcTraxEditor.Impl.AppGlobal;
 using ArcTraxEditor.Impl.Models;
 using ArcTraxEditor.Common.ModelBase;
 using ArcTraxEditor.Common.Base;
@@ -94,6 +95,14 @@ namespace ArcTraxEditor.Impl.ViewModels
 			this.ColorEditPaneViewModel.PaneManager = this.PaneManager;
 			this.ProgramBankPaneViewModel.ProgramSelectionViewModel.PaneManager = this.PaneManager;
 			this.ParameterEditorPaneViewModel.ProgramSelectionBarViewModel.PaneManager = this.PaneManager;
+
+			this.ProgramBankPaneViewModel.BankSelectionViewModel.AppDialog = this.ForegroundDialogViewModel;
+			this.ParameterEditorPaneViewModel.ProgramSelectionBarViewModel.AppDialog = this.ForegroundDialogViewModel;
+			editorModel.BankDomainModel.BankManager.AppDialog = this.ForegroundDialogViewModel;
+			editorModel.ScreenKeyboardModel.AppDialog = this.ForegroundDialogViewModel;
+			ExternalBankImportionHelper.Instance.AppDialog = this.ForegroundDialogViewModel;
+			BankShelf.Instance.AppDialog = this.ForegroundDialogViewModel;
+			AppDialogSupport.Current = this.ForegroundDialogViewModel;
 
 			// Update background image
 			UpdateBackgroundImage();
