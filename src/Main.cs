@@ -34,6 +34,7 @@ namespace ArcTraxEditor
         public const int DesignKeyboardHeight = 120;
 
         IAxmEditorHostHandler hostHandler;
+        internal SynthEditorModelRoot ModelRoot => modelRoot;
         SynthEditorModelRoot modelRoot;
         SynthEditorViewModelRoot viewModelRoot;
         SynthRootEditorPane rootPane;
@@ -200,6 +201,7 @@ namespace ArcTraxEditor
     [ComVisible(true)]
     public class SynthesizerEditorComRoot : IAxeSynthesizerEditorRoot
     {
+        internal SynthesizerEditorRoot Root => root;
         readonly SynthesizerEditorRoot root = new SynthesizerEditorRoot();
         readonly List<AxmParameterInfo> parameterInfos = new List<AxmParameterInfo>();
         byte[] stateData;

@@ -6,20 +6,9 @@
  */
 using System.Globalization;
 using System.Runtime.InteropServices;
-using ArcTraxEditor;
-using ArcTraxEditor.RootComWrapper;
 using SynthHostStandIn;
 
-var creator = new ManagedComObjectCreator();
-var root = (IAxeSynthesizerEditorRoot)creator.CreateManagedComObject(typeof(SynthesizerEditorComRoot).FullName);
-var infos = ParameterTable.Build(root.PreInitialize_GetParameterExposureOption());
-foreach (var info in infos)
-{
-    var native = ParameterTable.ToNative(info);
-    root.PreInitialize_AddParameterInfo(ref native);
-}
-root.Initialize(new PrintingHostHandler(Console.Out), true, "stand-in host", "1.0.0", Environment.Is64BitProcess);
-root.StartSession();
+var root = StandInHost.Start(new PrintingHostHandler(Console.Out), out var infos);
 
 var inv = CultureInfo.InvariantCulture;
 int? FindId(string key) =>

@@ -14,7 +14,7 @@ namespace ArcTraxEditor.Impl.Models
 
 		public string HostName { get; set; }
 
-		public PInteger EditorPanelWidth { get; } = new PInteger(100, 50, 200);
+		public PInteger EditorPanelWidth { get; } = new PInteger(1000, 500, 2000);
 
 		public PBoolean IsScreenKeyboardVisible { get; } = new PBoolean(true);
 

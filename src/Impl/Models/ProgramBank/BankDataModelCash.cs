@@ -19,6 +19,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void Initialize()
         {
+            bankModels.Clear();
         }
 
         public void SaveModifiedBanks()
