@@ -65,7 +65,7 @@ namespace ArcTraxEditor.Impl.ViewModels
             PrimaryButtonText = TextDefs[primaryKey];
             SecondaryButtonText = TextDefs[secondaryKey];
             SingleButtonVisible.Value = uiType == UiType.SingleButton;
-            DoubleButtonVisible.Value = uiType != UiType.SingleButton;
+            DoubleButtonVisible.Value = uiType == UiType.DoubleButton;
             TextInputVisible.Value = uiType == UiType.TextInput;
             pendingResult = new TaskCompletionSource<bool>();
             var task = pendingResult.Task;
