@@ -27,8 +27,13 @@ namespace SynthEditor.Tests
         public AppForegroundDialogViewModel Dialog { get; } = new AppForegroundDialogViewModel();
         public ForegroundPaneManager PaneManager { get; } = new ForegroundPaneManager();
 
+        static TestHost current;
+
         public TestHost(bool freshDataFolder = true)
         {
+            // the editor that an earlier test started stops reacting to the shared models
+            current?.Models?.Disconnect();
+            current = this;
             // dialogs answer synchronously, as the user's click completes them
             SynchronizationContext.SetSynchronizationContext(null);
             if (freshDataFolder)
