@@ -45,14 +45,19 @@ namespace SynthEditor.Tests
             var homeBank = host.BankManager.CurrentProgramBankPath;
             var otherBank = BankShelf.Instance.BankBooks.First(book => book.BankPath != homeBank).BankPath;
 
-            host.BankManager.SelectBank(otherBank);
+            var banks = Banks(host);
+            programs.Connect();
+            banks.SelectBank(otherBank);
             programs.SelectProgram("3");
             Assert.Equal(0.5, host.Root.GetParameter(Cutoff), Quantum);
 
-            host.BankManager.SelectBank(homeBank);
+            banks.SelectBank(homeBank);
+            Assert.Equal("0: bright", programs.ProgramSlots[0].DisplayName);
             programs.SelectProgram("0");
             Assert.Equal(0.25, host.Root.GetParameter(Cutoff), Quantum);
-            Assert.Equal("0: bright", programs.ProgramSlots[0].DisplayName);
+            Assert.True(programs.ProgramSlots[0].IsCurrent.Value);
+            programs.Disconnect();
+            banks.Disconnect();
         }
 
         [Fact]
