@@ -4,6 +4,7 @@
  */
 using ArcTraxEditor.Common.Base;
 using ArcTraxEditor.Common.ModelBase;
+using System.Linq;
 
 namespace ArcTraxEditor.Impl.ViewModels
 {
@@ -61,7 +62,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 
         private void UpdateGuards()
         {
-            bool anyShown = ProgramBankPaneVisible.Value || ConfigPaneVisible.Value || ColorEditPaneVisible.Value;
+            bool anyShown = ForegroundPanes.Any(p => p.Value);
             GuardPaneVisible.Value = anyShown;
             KeyboardGuardPaneVisible.Value = anyShown;
             ColorEditPaneBodyVisible.Value = ColorEditPaneVisible.Value;
