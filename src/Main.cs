@@ -114,12 +114,13 @@ namespace ArcTraxEditor
         public void OpenEditor(nint hwndPtr)
         {
             var pane = GetRootPane();
-            var parameters = new HwndSourceParameters("SynthEditor")
+            GetDesiredEditorSize(out var width, out var height);
+            var parameters = new HwndSourceParameters("SynthEditor", width, height)
             {
                 ParentWindow = hwndPtr,
                 WindowStyle = 0x40000000 | 0x10000000, // WS_CHILD | WS_VISIBLE
             };
-            hwndSource = new HwndSource(parameters) { RootVisual = pane };
+            hwndSource = new HwndSource(parameters) { RootVisual = pane, SizeToContent = SizeToContent.WidthAndHeight };
         }
 
         public System.Windows.Controls.UserControl GetRootPane()
