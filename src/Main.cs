@@ -183,14 +183,14 @@ namespace ArcTraxEditor
             }
         }
 
-        void RootPane_Drop(object sender, DragEventArgs e)
+        async void RootPane_Drop(object sender, DragEventArgs e)
         {
             var files = e.Data.GetData(DataFormats.FileDrop) as string[] ?? new string[0];
             foreach (var file in files)
             {
                 var ext = Path.GetExtension(file).ToLowerInvariant();
-                if (ext == ".xml") ExternalBankImportionHelper.Instance.TryImportBankFromSingleXmlFile(file);
-                if (ext == ".zip") ExternalBankImportionHelper.Instance.TryImportBanksFromZipFile(file);
+                if (ext == ".xml") await ExternalBankImportionHelper.Instance.TryImportBankFromSingleXmlFile(file);
+                if (ext == ".zip") await ExternalBankImportionHelper.Instance.TryImportBanksFromZipFile(file);
             }
         }
     }

@@ -270,8 +270,11 @@ namespace SynthEditor.Tests
             File.Copy(BankFileHelper.GetFilePathForBank("user.bank0"), source, true);
             var importer = ExternalBankImportionHelper.Instance;
 
-            importer.TryImportBankFromSingleXmlFile(source);
+            // A drop of several files awaits each import in turn, so each ends only with its answer.
+            var import = importer.TryImportBankFromSingleXmlFile(source);
+            Assert.False(import.IsCompleted);
             host.Answer(true);
+            Assert.True(import.IsCompleted);
             Assert.True(BankShelf.Instance.CheckBankExistsByBankPath("user.imported"));
 
             importer.TryImportBankFromSingleXmlFile(source);

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace ArcTraxEditor.Impl.Models.ProgramBank
 {
@@ -20,7 +21,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public IAppDialogSupport AppDialog { get; set; }
 
-        public async void TryImportBankFromSingleXmlFile(string fpath)
+        public async Task TryImportBankFromSingleXmlFile(string fpath)
         {
             if (IsValidBankDataFile(fpath))
             {
@@ -60,7 +61,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             }
         }
 
-        public async void TryImportBanksFromZipFile(string zipFilePath)
+        public async Task TryImportBanksFromZipFile(string zipFilePath)
         {
             var tmpDir = DiskUtils.TemporaryDirectory;
 
