@@ -138,6 +138,7 @@ namespace ArcTraxEditor
                 rootPane.KeyDown += (s, e) => modelRoot.ScreenKeyboardModel.HandleVirtualKeyInput(e.Key, true);
                 rootPane.KeyUp += (s, e) => modelRoot.ScreenKeyboardModel.HandleVirtualKeyInput(e.Key, false);
                 rootPane.Drop += RootPane_Drop;
+                rootPane.PreviewMouseDown += (s, e) => rootPane.Focus();
             }
             if (!isEditorShown)
             {
