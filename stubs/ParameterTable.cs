@@ -70,7 +70,7 @@ namespace SynthHostStandIn
             {
                 var isHostState = HostStatePrids.Contains(prid) || RelayPrids.Contains(prid);
                 var info = Make(prid, PMID.PlainLevel, isProgramData: !isHostState, exposed: exposeAll || prid == PRID.MasterVolume);
-                if (SingleSelections.TryGetValue(prid, out var sel)) SetSelection(info, sel.codes, sel.texts, 0.0);
+                if (SingleSelections.TryGetValue(prid, out var sel)) SetSelection(info, sel.codes, sel.texts);
                 if (prid == PRID.ScreenKeyboardOctaveShift) info.DefaultValue = 0.5;
                 if (prid == PRID.Osc1PitchMode || prid == PRID.Osc2PitchMode) info.DefaultValue = 1.0 / 3;
                 if (Toggles.Contains(prid)) info.StepCount = 1;
@@ -82,7 +82,7 @@ namespace SynthHostStandIn
                 foreach (var pmid in MotionPmids)
                 {
                     var info = Make(prid, pmid, isProgramData: pmid != PMID.OutputLevel, exposed: exposeAll || pmid == PMID.PlainLevel);
-                    if (MotionSelections.TryGetValue(pmid, out var sel)) SetSelection(info, sel.codes, sel.texts, 0.0);
+                    if (MotionSelections.TryGetValue(pmid, out var sel)) SetSelection(info, sel.codes, sel.texts);
                     if (MotionToggles.Contains(pmid)) { info.StepCount = 1; info.DefaultValue = 0; }
                     if (pmid == PMID.MotionTime)
                     {
@@ -109,12 +109,12 @@ namespace SynthHostStandIn
             };
         }
 
-        static void SetSelection(AxmParameterInfo info, int[] codes, string[] texts, double defaultValue)
+        static void SetSelection(AxmParameterInfo info, int[] codes, string[] texts)
         {
             info.SelectionValueCodes = codes;
             info.SelectionDisplayTexts = texts;
             info.StepCount = codes.Length - 1;
-            info.DefaultValue = defaultValue;
+            info.DefaultValue = 0.0;
         }
 
         /// <summary>
