@@ -5,7 +5,6 @@
  * load <file>, exposure, quit.
  */
 using System.Globalization;
-using System.Runtime.InteropServices;
 using SynthHostStandIn;
 
 var root = StandInHost.Start(new PrintingHostHandler(Console.Out), out var infos);
@@ -41,19 +40,13 @@ while ((line = Console.ReadLine()) != null)
                 Console.WriteLine($"error: no parameter or value in '{line}'");
                 break;
             case "save" when words.Length > 1:
-                var size = root.GetStateDataSize();
-                var buffer = new byte[size];
-                var pin = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-                root.GetStateData(pin.AddrOfPinnedObject(), size);
-                pin.Free();
+                var buffer = StandInHost.SaveState(root);
                 File.WriteAllBytes(words[1], buffer);
-                Console.WriteLine($"saved {size} bytes");
+                Console.WriteLine($"saved {buffer.Length} bytes");
                 break;
             case "load" when words.Length > 1:
                 var bytes = File.ReadAllBytes(words[1]);
-                var loadPin = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-                root.SetStateData(loadPin.AddrOfPinnedObject(), bytes.Length);
-                loadPin.Free();
+                StandInHost.LoadState(root, bytes);
                 Console.WriteLine($"loaded {bytes.Length} bytes");
                 break;
             case "exposure":

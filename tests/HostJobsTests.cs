@@ -3,7 +3,7 @@ using ArcTraxEditor.Impl.AppGlobal;
 using ArcTraxEditor.Impl.Models;
 using ArcTraxEditor.Impl.Models.ParameterEditor;
 using ArcTraxEditor.Impl.Models.ProgramBank;
-using System.Runtime.InteropServices;
+using SynthHostStandIn;
 
 namespace SynthEditor.Tests
 {
@@ -11,15 +11,6 @@ namespace SynthEditor.Tests
     public class HostJobsTests
     {
         static readonly int Cutoff = TestHost.Id(PRID.FilterCutoff);
-
-        static byte[] SaveState(TestHost host)
-        {
-            var bytes = new byte[host.Root.GetStateDataSize()];
-            var pin = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-            host.Root.GetStateData(pin.AddrOfPinnedObject(), bytes.Length);
-            pin.Free();
-            return bytes;
-        }
 
         [Fact]
         public void HostSetsAndGetsAParameterWithoutEcho()
@@ -49,12 +40,10 @@ namespace SynthEditor.Tests
             var first = new TestHost();
             first.Root.SetParameter(Cutoff, 0.25);
             first.BankManager.RenameProgram("lead");
-            var state = SaveState(first);
+            var state = StandInHost.SaveState(first.Root);
 
             var second = new TestHost();
-            var pin = GCHandle.Alloc(state, GCHandleType.Pinned);
-            second.Root.SetStateData(pin.AddrOfPinnedObject(), state.Length);
-            pin.Free();
+            StandInHost.LoadState(second.Root, state);
 
             Assert.Equal(0.25, second.Root.GetParameter(Cutoff), 3);
             Assert.Equal("imports.bank00", second.BankManager.CurrentProgramBankPath);
