@@ -150,6 +150,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 		{
 			this.model.IsMotionOn.ValueChanged += UpdateLink;
 			this.model.IsMultMode.ValueChanged += UpdateLink;
+			this.model.ExcSource.ValueChanged += UpdateLink;
 			this.model.LastEditMotionLevelChanged += UpdateLink;
 		}
 
@@ -157,6 +158,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 		{
 			this.model.IsMotionOn.ValueChanged -= UpdateLink;
 			this.model.IsMultMode.ValueChanged -= UpdateLink;
+			this.model.ExcSource.ValueChanged -= UpdateLink;
 			this.model.LastEditMotionLevelChanged -= UpdateLink;
 		}
 	}
@@ -432,6 +434,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 			this.model.CurrentKnobPridChanged += UpdateMotionSection;
 			this.model.MotionWaveformShapeChanged += UpdateMotionWaveShapePivots;
 			this.EffectSection.Connect();
+			this.UpdateMotionSection();
 		}
 
 		/// <summary>
@@ -444,6 +447,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 			this.model.CurrentKnobPridChanged -= UpdateMotionSection;
 			this.model.MotionWaveformShapeChanged -= UpdateMotionWaveShapePivots;
 			this.EffectSection.Disconnect();
+			this.MotionSection.Disconnect();
 		}
 	}
 }
