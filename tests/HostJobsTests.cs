@@ -43,6 +43,8 @@ namespace SynthEditor.Tests
             var state = StandInHost.SaveState(first.Root);
 
             var second = new TestHost();
+            // as while the bank pane is open in write mode: the state still goes to its own slot
+            second.BankManager.IsProgramSelectionLocked = true;
             StandInHost.LoadState(second.Root, state);
 
             Assert.Equal(0.25, second.Root.GetParameter(Cutoff), 3);

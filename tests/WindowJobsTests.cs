@@ -56,6 +56,12 @@ namespace SynthEditor.Tests
             programs.SelectProgram("0");
             Assert.Equal(0.25, host.Root.GetParameter(Cutoff), Quantum);
             Assert.True(programs.ProgramSlots[0].IsCurrent.Value);
+
+            // the current program moves within its bank, as another editor of the process swaps it, while another bank is shown
+            banks.SelectBank(otherBank);
+            host.BankManager.CurrentBankModel.Programs[5].SwapData(host.BankManager.CurrentProgramModel);
+            Assert.Equal((homeBank, 5, otherBank), (host.BankManager.CurrentProgramBankPath, host.BankManager.CurrentProgramIndex, host.BankManager.ShownBankPath));
+            Assert.Equal("bright", host.BankManager.CurrentProgramModel.Name);
             programs.Disconnect();
             banks.Disconnect();
         }
@@ -100,11 +106,14 @@ namespace SynthEditor.Tests
             var host = new TestHost();
             var programs = Programs(host);
             host.BankManager.SaveProgramWithNewName("bright");
+            var saved = host.BankManager.CurrentProgramModel.Data;
+            host.Root.SetParameter(Cutoff, 0.25);
 
             programs.RenameProgramCommand.Execute(null);
             Assert.Equal("bright", host.Dialog.InputText);
             host.Answer(true, "lead");
             Assert.Equal("lead", host.BankManager.CurrentProgramModel.Name);
+            Assert.Same(saved, host.BankManager.CurrentProgramModel.Data);
 
             programs.ResetProgramCommanad.Execute(null);
             host.Answer(false);
@@ -329,6 +338,20 @@ namespace SynthEditor.Tests
             Assert.Equal(0.5, host.Root.GetParameter(Cutoff), Quantum);
             Assert.Equal(0, excSource.SelectionIndexValue);
             Assert.Equal((int)PkPitchMode.Semi, host.Param(PRID.Osc1PitchMode).SelectionEnumValueCode);
+        }
+
+        [Fact]
+        public void ExcitationSourceTurnsTheKnobToTheOutputLevel()
+        {
+            var host = new TestHost();
+            var cutoff = host.Models.ParamEditorModel.MotionKnobModels[PRID.FilterCutoff];
+            var knob = new MotionKnobViewModel(null, cutoff);
+            knob.Connect();
+            cutoff.ExcSource.SelectionIndexValue = 1;
+            Assert.Same(cutoff.DisplayLevel, knob.KnobLevel);
+            cutoff.ExcSource.SelectionIndexValue = 0;
+            Assert.Same(cutoff.PlainLevel, knob.KnobLevel);
+            knob.Disconnect();
         }
 
         [Fact]

@@ -316,7 +316,9 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                 int index = CurrentBankModel.FindProgramIndexById(currentProgramId);
                 if (index != -1 && index != CurrentProgramIndex)
                 {
-                    SelectProgram(index);
+                    var shownBankPath = ShownBankPath;
+                    SelectBankAndProgram(CurrentBankModel.BankPath, index);
+                    SelectBank(shownBankPath);
                     return;
                 }
 
@@ -433,7 +435,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         TextDefinitionModel TextDefs => TextDefinitionModel.Instance;
 
-        public async void SaveProgramWithNameD()
+        public async void SaveProgramWithNameD(bool renameOnly = false)
         {
             var currentName = CurrentProgramModel.Name;
 
@@ -451,7 +453,10 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                 return;
             }
 
-            SaveProgramWithNewName(name);
+            if (renameOnly)
+                RenameProgram(name);
+            else
+                SaveProgramWithNewName(name);
         }
 
         public async void OverwriteProgramD(bool checkOverwrite)
@@ -500,7 +505,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void RenameProgramD()
         {
-            SaveProgramWithNameD();
+            SaveProgramWithNameD(renameOnly: true);
         }
 
         public async void PasteProgramD()
@@ -584,7 +589,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                 bankId, progId, out targetBankPath, out targetProgIndex, out isTargetNewSlot);
 
             SelectBank(targetBankPath);
-            SelectProgram(targetProgIndex);
+            SelectProgram(targetProgIndex, true);
 
             if (isTargetNewSlot)
             {
