@@ -30,8 +30,8 @@ namespace ArcTraxEditor.Common.Base
 			dt.Interval = TimeSpan.FromMilliseconds(ms);
 			dt.Tick += (o, e) =>
 			{
-				proc();
 				dt.Stop();
+				proc();
 			};
 			dt.Start();
 		}
