@@ -64,7 +64,7 @@ namespace ArcTraxEditor.Impl.ViewModels
                 ImageFileSelectionFilter, initialDir);
             if (selectedPath == null) { return; }
 
-            string ext = Path.GetExtension(selectedPath);
+            string ext = Path.GetExtension(selectedPath).ToLowerInvariant();
             if (ext == ".jpg" || ext == ".jpeg" || ext == ".png")
             {
                 CommonConfigManager.Instance.BackgroundImagePath.Value = selectedPath;

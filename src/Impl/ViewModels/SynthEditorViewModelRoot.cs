@@ -114,8 +114,14 @@ namespace ArcTraxEditor.Impl.ViewModels
 		private void UpdateBackgroundImage()
 		{
 			string path = CommonConfigManager.Instance.BackgroundImagePath.Value;
-			this.BackgroundImageSource = string.IsNullOrEmpty(path) == false ?
-				new System.Windows.Media.Imaging.BitmapImage( new Uri( path ) ) : null;
+			try {
+				this.BackgroundImageSource = string.IsNullOrEmpty(path) == false ?
+					new System.Windows.Media.Imaging.BitmapImage( new Uri( path ) ) : null;
+			}
+			catch (Exception ex) {
+				Utils.Trace0(ex);
+				this.BackgroundImageSource = null;
+			}
 			this.Notify( nameof( this.BackgroundImageSource ) );
 		}
 
