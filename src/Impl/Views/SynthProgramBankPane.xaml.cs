@@ -393,6 +393,7 @@ namespace ArcTraxEditor.Impl.Views
 					if(box == movingBox)
 					{
 						bankSelVm.UpdateBoxInsertionLine(null, false);
+						boxDstIndex = movingBox.Index;
 					}
 					else
 					{

@@ -196,7 +196,7 @@ namespace ArcTraxEditor.Impl.Views.Controls
 					dragAmount = dx + dyInv;
 				}
 
-				Value = orgValue + dragAmount * MouseControlDeltaScale * (Maximum - Minimum);
+				SetValue(orgValue + dragAmount * MouseControlDeltaScale * (Maximum - Minimum));
 			}
 		}
 
@@ -220,7 +220,8 @@ namespace ArcTraxEditor.Impl.Views.Controls
 			if (CanControlWithWheel)
 			{
 				var scroll = e.Delta / 120.0;
-				Value += scroll * 0.1;
+				var step = StepCount > 0 ? 1.0 / StepCount : 0.1;
+				SetValue(Value + scroll * step * (Maximum - Minimum));
 				e.Handled = true;
 			}
 		}
