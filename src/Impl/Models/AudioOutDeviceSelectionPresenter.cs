@@ -106,7 +106,7 @@ namespace ArcTraxEditor.Impl.Models
 			_setCurrentDevice(null, false);
 		}
 
-		public string BufferLengthSelectionText => (deviceHub != null) ? BufferLengthToString(deviceHub.AllBufferLengthSelectionSources[BufferLengthSelectionIndex]) : "";
+		public string BufferLengthSelectionText => (deviceHub != null && BufferLengthSelectionIndex >= 0) ? BufferLengthToString(deviceHub.AllBufferLengthSelectionSources[BufferLengthSelectionIndex]) : "";
 		public int BufferLengthSelectionMaxIndex => (deviceHub != null) ? deviceHub.AllBufferLengthSelectionSources.Length - 1 : 1;
 
 		private int bufferLengthSelectionIndex = -1;

@@ -29,7 +29,7 @@ namespace ArcTraxEditor.Impl.Models
 			{ Key.L, 13 },
 			{ Key.OemPeriod, 14 },
 			{ Key.Oem1, 15 },
-			{ Key.Divide, 16 },
+			{ Key.Oem2, 16 },
 
 			{ Key.Q, 12 },
 			{ Key.D2, 13 },
@@ -157,6 +157,7 @@ namespace ArcTraxEditor.Impl.Models
 		public void StopAllVirtualNotes()
 		{
 			sendingNotes.ToArray().Iter(note => SendNote(note, false));
+			keyIndexToSendingNoteMap.Clear();
 		}
 	}
 }

@@ -76,7 +76,11 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
                 if (stepCount != value)
                 {
                     stepCount = value;
-                    NormValue = NormValue;//to refresh SelectionIndexValue and Notification of DisplayText property
+                    NormValue = NormValue;//to quantize the value to the new step count
+                    //the value may stay the same, so the properties that rest on the step count are notified here
+                    Notify("StepCount");
+                    Notify("SelectionIndexValue");
+                    Notify("DisplayText");
                 }
             }
         }
@@ -149,7 +153,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
         {
             int offsetStep = int.Parse(o.ToString());
 
-            SelectionIndexValue = (SelectionIndexValue + offsetStep).Clamp(0, paramInfo.StepCount);
+            SelectionIndexValue = (SelectionIndexValue + offsetStep).Clamp(0, stepCount);
         }
 
         /// <summary>

@@ -84,10 +84,9 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
             ZipFile.ExtractToDirectory(zipFilePath, boxDir);
 
-            var files = Directory.GetFiles(boxDir);
+            var files = Directory.GetFiles(boxDir).Where(fpath => IsValidBankDataFile(fpath)).ToArray();
 
-            var numValidBanks =
-                files.Count(fpath => IsValidBankDataFile(fpath));
+            var numValidBanks = files.Length;
 
             if (numValidBanks == 0)
             {

@@ -177,6 +177,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                 if (!XmlConfigFileHelper.CheckSignature(bankRoot.Attribute("DataRevision"), DataRevision))
                 {
                     Utils.Trace("imcompatible data!");
+                    return false;
                 }
                 BankId = bankRoot.Element("BankId").Value;
                 if (BankId.Length != 32)
