@@ -147,7 +147,7 @@ namespace ArcTraxEditor
                 rootPane.Connect();
                 Config.EditorPanelWidth.ValueChanged += hostHandler.RequestResizeView;
                 Config.IsScreenKeyboardVisible.ValueChanged += hostHandler.RequestResizeView;
-                animationTimer = TimerHelper.SetInterval1(33, ProcessAnimationFrame);
+                animationTimer = TimerHelper.SetIntervalTimer(33, ProcessAnimationFrame);
             }
             return rootPane;
         }

@@ -70,7 +70,7 @@ namespace SynthEditor.Tests
         public void StepsToTheNextAndPreviousProgramWrappingAtTheEnds()
         {
             var host = new TestHost();
-            var bar = new ProgramSelectionBarViewModelK(host.BankManager) { PaneManager = host.PaneManager, AppDialog = host.Dialog };
+            var bar = new ProgramSelectionBarViewModel(host.BankManager) { PaneManager = host.PaneManager, AppDialog = host.Dialog };
             bar.ShiftProgramSelectionCommand.Execute("-1");
             Assert.Equal(23, host.BankManager.CurrentProgramIndex);
             bar.ShiftProgramSelectionCommand.Execute("1");
@@ -84,7 +84,7 @@ namespace SynthEditor.Tests
             var host = new TestHost();
             var programs = Programs(host);
             programs.Connect();
-            var bar = new ProgramSelectionBarViewModelK(host.BankManager) { PaneManager = host.PaneManager };
+            var bar = new ProgramSelectionBarViewModel(host.BankManager) { PaneManager = host.PaneManager };
             bar.ShowProgramBankPaneWithWriteCommand.Execute(null);
             Assert.True(programs.IsWriteMode.Value && host.PaneManager.GuardPaneVisible.Value);
             programs.SelectSavingProgram("7");

@@ -15,7 +15,7 @@ namespace ArcTraxEditor.Common.Base
 			t.Start();
 		}
 
-		public static System.Windows.Threading.DispatcherTimer SetInterval1(double ms, Action proc)
+		public static System.Windows.Threading.DispatcherTimer SetIntervalTimer(double ms, Action proc)
 		{
 			var t = new System.Windows.Threading.DispatcherTimer()
 				{ Interval = TimeSpan.FromMilliseconds(ms) };

@@ -13,7 +13,7 @@ namespace ArcTraxEditor.Impl.ViewModels
 
         public ParameterEditorCoreViewModel ParameterHost { get; }
 
-        public ProgramSelectionBarViewModelK ProgramSelectionBarViewModel { get; }
+        public ProgramSelectionBarViewModel ProgramSelectionBarViewModel { get; }
 
         private readonly ParameterEditorModel model;
 
@@ -61,7 +61,7 @@ namespace ArcTraxEditor.Impl.ViewModels
             this.model = modelRoot.ParamEditorModel;
             ParameterHost = new ParameterEditorCoreViewModel(model);
 
-            ProgramSelectionBarViewModel = new ProgramSelectionBarViewModelK(modelRoot.BankDomainModel.BankManager);
+            ProgramSelectionBarViewModel = new ProgramSelectionBarViewModel(modelRoot.BankDomainModel.BankManager);
         }
 
         public void Connect()

@@ -5,7 +5,7 @@ namespace ArcTraxEditor.Impl.ViewModels
     using Common.ModelBase;
     using Models.ProgramBank;
 
-    internal class ProgramSelectionBarViewModelK : CustomBindableBase
+    internal class ProgramSelectionBarViewModel : CustomBindableBase
     {
         private SynthProgramBankManager progManager;
 
@@ -39,7 +39,7 @@ namespace ArcTraxEditor.Impl.ViewModels
             progManager.ShiftProgramIndex(dir);
         }
 
-        public ProgramSelectionBarViewModelK(SynthProgramBankManager progManager)
+        public ProgramSelectionBarViewModel(SynthProgramBankManager progManager)
         {
             this.progManager = progManager;
         }
