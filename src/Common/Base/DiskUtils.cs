@@ -6,7 +6,7 @@ namespace ArcTraxEditor.Common.Base
 {
 	public static class DiskUtils
 	{
-		public static String ApplicationDataLocalDicrectory { get => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); }
+		public static String ApplicationDataLocalDirectory { get => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); }
 		public static String TemporaryDirectory { get => Path.GetTempPath(); }
 
 		public static void EnsureDirectoryExists(String dir)

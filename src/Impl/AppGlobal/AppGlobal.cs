@@ -256,14 +256,14 @@ namespace ArcTraxEditor.Impl.AppGlobal
     {
         public const string CommonConfigFileVersionSignature = @"ArcTrax_CommonConfig_V101";
 
-        public const string ExtensionCofingFileVersionSignature = @"ArcTrax_ExtensionConfig_V101";
+        public const string ExtensionConfigFileVersionSignature = @"ArcTrax_ExtensionConfig_V101";
 
         public static string BaseDir
         {
             get
             {
                 return Path.Combine(
-                    DiskUtils.ApplicationDataLocalDicrectory,
+                    DiskUtils.ApplicationDataLocalDirectory,
                     "beldanix", "ArcTrax", "RevB");
             }
         }
@@ -317,7 +317,7 @@ namespace ArcTraxEditor.Impl.AppGlobal
         public static string HostName { get; private set; }
         public static bool IsVstMode { get; private set; }
         public static bool Is64Bit => Environment.Is64BitProcess;
-        public static bool IsFirstTimeLanunch { get; private set; } = false;
+        public static bool IsFirstTimeLaunch { get; private set; } = false;
         public static string AppVersionName { get; private set; }
         public static uint AppVersionBinaryCode { get; private set; }
         public static string AppVersionConfigCode { get; private set; }
@@ -329,7 +329,7 @@ namespace ArcTraxEditor.Impl.AppGlobal
 
         public static void CheckFirstTimeLaunch()
         {
-            IsFirstTimeLanunch = !Directory.Exists(StorageDefs.BaseDir);
+            IsFirstTimeLaunch = !Directory.Exists(StorageDefs.BaseDir);
         }
 
         public static void Setup(string hostName, string appVersionName, bool isVstMode)

@@ -26,20 +26,16 @@ namespace ArcTraxEditor.Impl.AppGlobal
             obj.SetValue(SortOrderProperty, value);
         }
 
-        /// <summary>
-        /// The field is ISOptOutedProperty, but the registered name is "IsOptOuted", and the Get
-        /// and Set methods match the registered name.
-        /// </summary>
-        public static readonly DependencyProperty ISOptOutedProperty
+        public static readonly DependencyProperty IsOptOutedProperty
             = DependencyProperty.RegisterAttached("IsOptOuted", typeof(bool), typeof(ResourceMarker), new PropertyMetadata(false));
 
         public static bool GetIsOptOuted(DependencyObject obj)
         {
-            return (bool)obj.GetValue(ISOptOutedProperty);
+            return (bool)obj.GetValue(IsOptOutedProperty);
         }
         public static void SetIsOptOuted(DependencyObject obj, bool value)
         {
-            obj.SetValue(ISOptOutedProperty, value);
+            obj.SetValue(IsOptOutedProperty, value);
         }
     }
 }

@@ -28,9 +28,9 @@ namespace ArcTraxEditor.Impl.General
             }
         }
 
-        public static bool MoveDirectory(string srcPath, string dstPath, bool showEffor = showErrorDefault)
+        public static bool MoveDirectory(string srcPath, string dstPath, bool showError = showErrorDefault)
         {
-            return HandleAction(() => Directory.Move(srcPath, dstPath), "moving directory", showEffor);
+            return HandleAction(() => Directory.Move(srcPath, dstPath), "moving directory", showError);
         }
 
         public static bool MoveFile(string srcPath, string dstPath, bool showError = showErrorDefault)

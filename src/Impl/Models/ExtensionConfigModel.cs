@@ -34,7 +34,7 @@ namespace ArcTraxEditor.Impl.Models
 			try {
 				if (File.Exists(fpath)) {
 					XElement root = XmlConfigFileHelper.Read(fpath);
-					if (XmlConfigFileHelper.CheckSignature(root.Attribute("ConfigFileVersionSignature"), StorageDefs.ExtensionCofingFileVersionSignature)) {
+					if (XmlConfigFileHelper.CheckSignature(root.Attribute("ConfigFileVersionSignature"), StorageDefs.ExtensionConfigFileVersionSignature)) {
 						ExposeAllParametersToHost.Value = XmlHelper.ParseBoolOrDefault(root.Element("ExposeAllParametersToHost"), false);
 					}
 				}
@@ -48,7 +48,7 @@ namespace ArcTraxEditor.Impl.Models
 		public void SaveConfig()
 		{
 			XmlConfigFileHelper.Write(StorageDefs.ExtensionConfigFilePath, new XElement("ExtensionConfig",
-				new XAttribute("ConfigFileVersionSignature", StorageDefs.ExtensionCofingFileVersionSignature),
+				new XAttribute("ConfigFileVersionSignature", StorageDefs.ExtensionConfigFileVersionSignature),
 				new XElement("ExposeAllParametersToHost", ExposeAllParametersToHost.Value)));
 		}
 	}

@@ -24,7 +24,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void SaveModifiedBanks()
         {
-            bankModels.Values.Iter((bank) => bank.SaveIfModifed());
+            bankModels.Values.Iter((bank) => bank.SaveIfModified());
         }
 
         public void OnBankShelfRestructed(BankRestructInfo info)

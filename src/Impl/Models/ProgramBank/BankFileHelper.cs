@@ -42,7 +42,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             return boxName + "." + bankName;
         }
 
-        public static string ChengeBoxNameOfBank(string bankPath, string newBoxName)
+        public static string ChangeBoxNameOfBank(string bankPath, string newBoxName)
         {
             string bankName = GetBankNameForBank(bankPath);
             return MakeBankPath(newBoxName, bankName);

@@ -37,8 +37,8 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void Initialize()
         {
-            BankShelfSummary.Instange.Initialize();
-            if (EnvironmentInfo.IsFirstTimeLanunch)
+            BankShelfSummary.Instance.Initialize();
+            if (EnvironmentInfo.IsFirstTimeLaunch)
             {
                 factoryPresetsRecoverReq = true;
             }
@@ -47,8 +47,8 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public void SaveConfig()
         {
-            BankShelfSummary.Instange.StoreOrders(loadedBanksDir, BankBoxes);
-            BankShelfSummary.Instange.SaveConfig();
+            BankShelfSummary.Instance.StoreOrders(loadedBanksDir, BankBoxes);
+            BankShelfSummary.Instance.SaveConfig();
         }
 
         void SaveModifiedBanks()
@@ -67,7 +67,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             SaveModifiedBanks();
             if (loadedBanksDir != null)
             {
-                BankShelfSummary.Instange.StoreOrders(loadedBanksDir, BankBoxes);
+                BankShelfSummary.Instance.StoreOrders(loadedBanksDir, BankBoxes);
             }
             string banksDir = BankSharedModel.Instance.BanksRootDirectory;
             {
@@ -155,7 +155,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                 OfferFactoryPresetsRecovery = !allPresetsExists;
             }
 
-            BankShelfSummary.Instange.LoadOrders(banksDir, BankBoxes);
+            BankShelfSummary.Instance.LoadOrders(banksDir, BankBoxes);
 
             if (createNewBanksReq)
             {
@@ -231,7 +231,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             return true;
         }
 
-        bool CheckBoxFoderExists(string boxName)
+        bool CheckBoxFolderExists(string boxName)
         {
             string foldPath = BankFileHelper.GetFolderPathForBankBox(boxName);
             if (!Directory.Exists(foldPath))
@@ -288,7 +288,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             Restruct();
         }
 
-        void DeleatBank(string bankPath)
+        void DeleteBank(string bankPath)
         {
             string fpath = BankFileHelper.GetFilePathForBank(bankPath);
             DiskHelper.DeleteFile(fpath, true);
@@ -422,7 +422,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public async Task DeleteBankBoxD(string boxName)
         {
-            if (!CheckBoxFoderExists(boxName))
+            if (!CheckBoxFolderExists(boxName))
                 return;
             string message = GetTextForElement("GroupDeleteConfirmation", boxName);
             if (!await AppDialog.AskUserYesNo(message))
@@ -432,7 +432,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public async Task RenameBankBoxD(string boxName)
         {
-            if (!CheckBoxFoderExists(boxName))
+            if (!CheckBoxFolderExists(boxName))
                 return;
             BankBox bankBox = GetBankBoxByBoxName(boxName);
             string text;
@@ -452,7 +452,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
 
         public async Task<bool> AddNewBankD(string boxName)
         {
-            if (!CheckBoxFoderExists(boxName))
+            if (!CheckBoxFolderExists(boxName))
                 return false;
             GetBankBoxByBoxName(boxName);
             string text;
@@ -500,7 +500,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             string text = GetTextForElement("BankDeleteConfirmation", bankName);
             if (!await AppDialog.AskUserYesNo(text))
                 return;
-            DeleatBank(bankPath);
+            DeleteBank(bankPath);
         }
         #endregion
     }

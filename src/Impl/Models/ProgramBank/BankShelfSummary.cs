@@ -15,7 +15,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
         // Modif when making incompatible change.
         private string Revision = "Rev0";
 
-        public static BankShelfSummary Instange { get; } = new BankShelfSummary();
+        public static BankShelfSummary Instance { get; } = new BankShelfSummary();
 
         Dictionary<string, ShelfInfo> ShelfInfos;
 

@@ -228,7 +228,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             }
         }
 
-        public void SaveIfModifed()
+        public void SaveIfModified()
         {
             bool modified = Programs.Any((pg) => pg.Modified);
             Programs.Iter((pg) => { pg.ResetModified(); });

@@ -231,7 +231,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
                     return;
                 }
 
-                ShownBankModel?.SaveIfModifed();
+                ShownBankModel?.SaveIfModified();
 
                 ShownBankModel = newBankModel;
                 ShownBankChanged?.Invoke();
@@ -594,7 +594,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             if (isTargetNewSlot)
             {
                 CurrentProgramModel.SetData(progData, progName, progId, null);
-                CurrentBankModel.SaveIfModifed();
+                CurrentBankModel.SaveIfModified();
                 BankShelf.Instance.ReloadBankBook(targetBankPath);
             }
 

@@ -156,9 +156,9 @@ namespace ArcTraxEditor.Impl.ViewModels.ProgramBank
         }
 
         // バンク表示を更新する.
-        public ICommand RefleshBanksCommand
+        public ICommand RefreshBanksCommand
         {
-            get { return GetCommand(RefleshBanks, "RefleshBanksCommand"); }
+            get { return GetCommand(RefreshBanks, "RefreshBanksCommand"); }
         }
 
         // バンクフォルダを開く.
@@ -184,12 +184,12 @@ namespace ArcTraxEditor.Impl.ViewModels.ProgramBank
             BankShelf.Instance.RecoverFactoryPresets();
         }
 
-        void RefleshBanks()
+        void RefreshBanks()
         {
-            IsRefleshing.Value = true;
+            IsRefreshing.Value = true;
             BankShelf.Instance.Restruct();
             // インジケーターをすぐに消すと、冗長なアニメーションが終わらないうちに消えるのでちょっと遅らせる.
-            TimerHelper.ExecuteLater(50, () => { IsRefleshing.Value = false; });
+            TimerHelper.ExecuteLater(50, () => { IsRefreshing.Value = false; });
         }
 
         void OpenBanksRootDirectory()
@@ -274,7 +274,7 @@ namespace ArcTraxEditor.Impl.ViewModels.ProgramBank
         //--------
 
         // 更新中フラグ.
-        public static PBoolean IsRefleshing { get; } = new PBoolean(false);
+        public static PBoolean IsRefreshing { get; } = new PBoolean(false);
 
         void ConstructEntries()
         {
