@@ -349,7 +349,7 @@ namespace ArcTraxEditor.Impl.AppGlobal
             uint ret = 0;
             for (int n = 0; n < nums.Length; n++)
             {
-                ret |= (uint)nums[n];
+                ret |= nums[n];
                 if (n != nums.Length - 1)
                 {
                     ret <<= 8;

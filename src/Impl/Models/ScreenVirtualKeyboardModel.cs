@@ -82,7 +82,7 @@ namespace ArcTraxEditor.Impl.Models
 
 		public void ProcessAnimationFrame()
 		{
-			hostHandler.GetArrayDataValues(10, bufferVoiceAssignedNotes, 0);
+			hostHandler.GetArrayDataValues((int)DataArrayId.VoiceAssingedNoteNumbers, bufferVoiceAssignedNotes, 0);
 			for (int vi = 0; vi < MaxVoiceNum; ++vi) {
 				int pitch = (int)bufferVoiceAssignedNotes[vi];
 				if (voiceAssignedNotes[vi] != pitch) {

@@ -23,7 +23,7 @@ namespace ArcTraxEditor.Impl.Models.ParameterEditor
 			if (stepCount == 0) {
 				return normValue;
 			}
-			return (double)System.Math.Round(normValue * stepCount) / stepCount;
+			return System.Math.Round(normValue * stepCount) / stepCount;
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
             {
                 Programs =
                     ArrayUtils.InitArray(
-                        24, i => new SynthProgramModel());
+                        BankDefs.PageProgramNum, i => new SynthProgramModel());
                 UpdateId();
                 VersionOrigin = SynthProgramDataModelHelper.VersionCode;
             }

@@ -526,7 +526,7 @@ namespace ArcTraxEditor.Impl.Models.ProgramBank
         const int StateHeaderCode = 432168;
 
         const int ProgNameFixedLen = 32;
-        const int ProgNameFixedNBytes = 32 * 2;
+        const int ProgNameFixedNBytes = ProgNameFixedLen * 2;
 
         public byte[] GetStateData()
         {
