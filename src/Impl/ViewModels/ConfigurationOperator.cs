@@ -10,7 +10,6 @@ namespace ArcTraxEditor.Impl.ViewModels
     using Models.ColorEdit;
     using Models.ParameterEditor;
     using Models.ProgramBank;
-    using Impl.General;
 
     internal class ConfigurationOperator
     {
